@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.ComTypes;
 
 namespace KoDrawLib
 {
@@ -168,4 +169,119 @@ namespace KoDrawLib
 
 	[ComVisible(false)]
 	public delegate void _DKoDrawEvents_OnZoomChangedEventHandler(int nPageId, int nZoom);
+
+	[ComEventInterface(typeof(_DKoDrawEvents), typeof(_DKoDrawEvents_EventProvider))]
+	public interface _DKoDrawEvents_Event
+	{
+		event _DKoDrawEvents_OnCreateDemarcateEventHandler OnCreateDemarcate;
+		event _DKoDrawEvents_OnSelectObjectEventHandler OnSelectObject;
+		event _DKoDrawEvents_OnLButtonDownEventHandler OnLButtonDown;
+		event _DKoDrawEvents_OnRButtonUPEventHandler OnRButtonUP;
+		event _DKoDrawEvents_OnCanvasMovingEventHandler OnCanvasMoving;
+		event _DKoDrawEvents_OnAddCalcEntityEventHandler OnAddCalcEntity;
+		event _DKoDrawEvents_OnZoomChangedEventHandler OnZoomChanged;
+		event _DKoDrawEvents_OnTrackPopuMenuEventHandler OnTrackPopuMenu;
+	}
+
+	[ClassInterface(ClassInterfaceType.None)]
+	public sealed class _DKoDrawEvents_SinkHelper : _DKoDrawEvents
+	{
+		public _DKoDrawEvents_OnCreateDemarcateEventHandler m_OnCreateDemarcateDelegate;
+		public _DKoDrawEvents_OnSelectObjectEventHandler m_OnSelectObjectDelegate;
+		public _DKoDrawEvents_OnLButtonDownEventHandler m_OnLButtonDownDelegate;
+		public _DKoDrawEvents_OnRButtonUPEventHandler m_OnRButtonUPDelegate;
+		public _DKoDrawEvents_OnCanvasMovingEventHandler m_OnCanvasMovingDelegate;
+		public _DKoDrawEvents_OnAddCalcEntityEventHandler m_OnAddCalcEntityDelegate;
+		public _DKoDrawEvents_OnZoomChangedEventHandler m_OnZoomChangedDelegate;
+		public _DKoDrawEvents_OnTrackPopuMenuEventHandler m_OnTrackPopuMenuDelegate;
+
+		public void OnCreateDemarcate(int id, int screen_length) => m_OnCreateDemarcateDelegate?.Invoke(id, screen_length);
+		public void OnSelectObject(int id, int entity_type) => m_OnSelectObjectDelegate?.Invoke(id, entity_type);
+		public void OnLButtonDown(int x, int y, int nFlags) => m_OnLButtonDownDelegate?.Invoke(x, y, nFlags);
+		public void OnRButtonUP(int x, int y, int nFlags) => m_OnRButtonUPDelegate?.Invoke(x, y, nFlags);
+		public void OnCanvasMoving(int offset_x, int offset_y) => m_OnCanvasMovingDelegate?.Invoke(offset_x, offset_y);
+		public void OnAddCalcEntity(int id, string sContent) => m_OnAddCalcEntityDelegate?.Invoke(id, sContent);
+		public void OnZoomChanged(int nPageId, int nZoom) => m_OnZoomChangedDelegate?.Invoke(nPageId, nZoom);
+		public void OnTrackPopuMenu(int nEntityId, int nEntityType, int ptx, int pty) => m_OnTrackPopuMenuDelegate?.Invoke(nEntityId, nEntityType, ptx, pty);
+	}
+
+	public sealed class _DKoDrawEvents_EventProvider : _DKoDrawEvents_Event, IDisposable
+	{
+		private readonly IConnectionPoint m_ConnectionPoint;
+		private _DKoDrawEvents_SinkHelper m_Sink;
+		private int m_Cookie;
+
+		public _DKoDrawEvents_EventProvider(object control)
+		{
+			Guid iid = typeof(_DKoDrawEvents).GUID;
+			((IConnectionPointContainer)control).FindConnectionPoint(ref iid, out m_ConnectionPoint);
+		}
+
+		private _DKoDrawEvents_SinkHelper Sink()
+		{
+			if (m_Sink == null)
+			{
+				m_Sink = new _DKoDrawEvents_SinkHelper();
+				m_ConnectionPoint.Advise(m_Sink, out m_Cookie);
+			}
+			return m_Sink;
+		}
+
+		public void Dispose()
+		{
+			if (m_Sink != null)
+			{
+				m_ConnectionPoint.Unadvise(m_Cookie);
+				m_Sink = null;
+			}
+		}
+
+		public event _DKoDrawEvents_OnCreateDemarcateEventHandler OnCreateDemarcate
+		{
+			add { Sink().m_OnCreateDemarcateDelegate += value; }
+			remove { m_Sink?.m_OnCreateDemarcateDelegate -= value; }
+		}
+
+		public event _DKoDrawEvents_OnSelectObjectEventHandler OnSelectObject
+		{
+			add { Sink().m_OnSelectObjectDelegate += value; }
+			remove { m_Sink?.m_OnSelectObjectDelegate -= value; }
+		}
+
+		public event _DKoDrawEvents_OnLButtonDownEventHandler OnLButtonDown
+		{
+			add { Sink().m_OnLButtonDownDelegate += value; }
+			remove { m_Sink?.m_OnLButtonDownDelegate -= value; }
+		}
+
+		public event _DKoDrawEvents_OnRButtonUPEventHandler OnRButtonUP
+		{
+			add { Sink().m_OnRButtonUPDelegate += value; }
+			remove { m_Sink?.m_OnRButtonUPDelegate -= value; }
+		}
+
+		public event _DKoDrawEvents_OnCanvasMovingEventHandler OnCanvasMoving
+		{
+			add { Sink().m_OnCanvasMovingDelegate += value; }
+			remove { m_Sink?.m_OnCanvasMovingDelegate -= value; }
+		}
+
+		public event _DKoDrawEvents_OnAddCalcEntityEventHandler OnAddCalcEntity
+		{
+			add { Sink().m_OnAddCalcEntityDelegate += value; }
+			remove { m_Sink?.m_OnAddCalcEntityDelegate -= value; }
+		}
+
+		public event _DKoDrawEvents_OnZoomChangedEventHandler OnZoomChanged
+		{
+			add { Sink().m_OnZoomChangedDelegate += value; }
+			remove { m_Sink?.m_OnZoomChangedDelegate -= value; }
+		}
+
+		public event _DKoDrawEvents_OnTrackPopuMenuEventHandler OnTrackPopuMenu
+		{
+			add { Sink().m_OnTrackPopuMenuDelegate += value; }
+			remove { m_Sink?.m_OnTrackPopuMenuDelegate -= value; }
+		}
+	}
 }
