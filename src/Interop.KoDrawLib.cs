@@ -6,9 +6,9 @@ using System.Runtime.InteropServices.ComTypes;
 namespace KoDrawLib
 {
 	[ComImport]
-	[TypeLibType(4096)]
+	[TypeLibType(TypeLibTypeFlags.FDispatchable)]
 	[Guid("B2F9558E-8A61-4348-813B-4F4ABA76F5C8")]
-	[InterfaceType(2)]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface _DKoDraw
 	{
 		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall), DispId(-552)]
@@ -117,8 +117,8 @@ namespace KoDrawLib
 
 	[ComImport]
 	[Guid("AD52FE3F-F7F2-45CC-A43E-96EC4A0DEC50")]
-	[InterfaceType(2)]
-	[TypeLibType(4096)]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+	[TypeLibType(TypeLibTypeFlags.FDispatchable)]
 	public interface _DKoDrawEvents
 	{
 		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall), DispId(1)]
